@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Section_2_0 : MonoBehaviour {
+    public PitchDetector.MicrophonePitchDetector detector;
+    public OptionsController optionsController;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Section_7_0 : MonoBehaviour {
+    public OptionsController optionsController;
+}
