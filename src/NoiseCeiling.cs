@@ -145,12 +145,12 @@ public class NoiseCeiling : MonoBehaviour {
     }
     public float level2VAL {
         get {
-            return _noiseCeilingVAL * (1 - _level2Scale);
+            return _noiseCeilingVAL + (1 - _noiseCeilingVAL) * _level2Scale;
         }
     }
     public float level3VAL {
         get {
-            return _noiseCeilingVAL * (1 - _level3Scale);
+            return _noiseCeilingVAL + (1 - _noiseCeilingVAL) * _level3Scale;
         }
     }
     #endregion
@@ -296,7 +296,7 @@ public class NoiseCeiling : MonoBehaviour {
 
     private void StartRecNoise() {
         StopCoroutine("RecordNoiseCeiling");
-        StartCoroutine(RecordNoiseCeiling());
+        StartCoroutine("RecordNoiseCeiling");
     }
 
     /// <summary>
