@@ -57,6 +57,7 @@ public class OptionsController : MonoBehaviour {
             micButtonsGroup.AddItem(device);
         }
         micButtonsGroup.SelectByLabel(microphone);
+        microphonePitchDetector.SetMicrophone(microphone);
         micButtonsGroup.onMenuBtnClick.AddListener(OnMicSelect);
 
         txt_version.text = "V" + Application.version;
