@@ -76,8 +76,9 @@ public class ButtonFX : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     public void Show()
     {
         this.gameObject.SetActive(true);
-        // Resets scale so a button hidden mid-tween does not reappear resized.
-        this.gameObject.transform.localScale = _scaleIdle;
+        // Resets scale so a button hidden mid-tween does not reappear resized. Before Start has
+        // recorded the idle size, the scale is still the idle one and stays.
+        if (_scaleIdle != Vector2.zero) this.gameObject.transform.localScale = _scaleIdle;
     }
 
     public void Hide()

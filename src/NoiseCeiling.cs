@@ -14,6 +14,10 @@ using UnityEngine.Events;
 public class NoiseCeiling : MonoBehaviour {
     public MicrophonePitchDetector detector;
     private Queue<PitchTime> drawQueue = new Queue<PitchTime>();
+    /// <summary>
+    /// The queue keeps only the latest entries, about six seconds of 1024-sample blocks at 44100 Hz.
+    /// </summary>
+    private int drawQueueLength = 256;
     [SerializeField] private Button btn_rec_noise;
     [SerializeField] private Text txt_db;
     [SerializeField] private Text txt_val;
@@ -191,19 +195,20 @@ public class NoiseCeiling : MonoBehaviour {
 
     public void StartMic() {
         micStarted = true;
-        detector.Record = true;
+        if (detector != null) detector.Record = true;
     }
 
     public void StopMic() {
         micStarted = false;
-        detector.Record = false;
+        if (detector != null) detector.Record = false;
     }
 
     /// <summary>
     /// If recording has stopped while the mic is wanted, it is restarted each frame. Nothing below
-    /// updates while not recording.
+    /// updates while not recording, nor without a detector.
     /// </summary>
     private void Update() {
+        if (detector == null) return;
         if (detector.Record == false) {
             if (micStarted) {
                 StartMic();
@@ -259,6 +264,9 @@ public class NoiseCeiling : MonoBehaviour {
             }
         } else {
             drawQueue.Enqueue(new PitchTime(0, dt, db));
+        }
+        while (drawQueue.Count > drawQueueLength) {
+            drawQueue.Dequeue();
         }
 
         // Each handle lights independently when the level is above its own threshold.

@@ -104,7 +104,7 @@ public class OptionsController : MonoBehaviour {
     #region MIC
     /// <summary>
     /// Falls back to the first device when the saved name is not among the current devices. With no
-    /// devices at all, devices[0] throws.
+    /// devices at all, the saved name stays.
     /// </summary>
     public string microphone {
         get {
@@ -120,7 +120,7 @@ public class OptionsController : MonoBehaviour {
             if (deviceExist) {
                 return val;
             } else {
-                return Microphone.devices[0];
+                return Microphone.devices.Length > 0 ? Microphone.devices[0] : val;
             }
         }
         set {

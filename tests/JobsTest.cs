@@ -194,11 +194,15 @@ public class JobsTest {
         Assert.True(Lit("Handle2"));
         Assert.False(Lit("Handle3"));
         NoiseCeiling meter = Get<NoiseCeiling>("NoiseCeiling");
+        ICollection queue = (ICollection)typeof(NoiseCeiling).GetField("drawQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(meter);
         List<float> pitches = new List<float>();
-        foreach (object entry in (IEnumerable)typeof(NoiseCeiling).GetField("drawQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(meter)) {
+        foreach (object entry in queue) {
             pitches.Add((float)entry.GetType().GetField("pitch").GetValue(entry));
         }
         Assert.Contains(pitches, pitch => Math.Abs(pitch - 440) < 5);
+        // A long listen keeps only the latest entries.
+        Run("wait 13");
+        Assert.Equal(256, queue.Count);
     }
 
     [Fact]
@@ -252,6 +256,12 @@ public class JobsTest {
         Assert.Equal(1.1f, ScaleX("Options"), 3);
         Assert.Contains("sound: hover", output.ToString());
         Assert.Contains("sound: press", output.ToString());
+        // Shown before its first Start, a button keeps its idle size.
+        GameObject hidden = new GameObject("Hidden");
+        hidden.SetActive(false);
+        hidden.AddComponent<ButtonFX>().Show();
+        Run("wait 0.1");
+        Assert.Equal(1f, hidden.transform.localScale.x);
     }
 
     [Fact]

@@ -35,6 +35,7 @@ namespace PitchDetector {
         private void Update() {
             if (!Record) return;
             if (input == null) input = Read(device ?? Microphone.devices[0]);
+            if (input.Length == 0) return;
             for (due += Engine.deltaTime * micSampleRate; due >= 1; due--) {
                 taken.Add(input[position]);
                 position = (position + 1) % input.Length;
@@ -58,8 +59,11 @@ namespace PitchDetector {
             return Decibels(peak);
         }
 
+        /// <summary>A device that is not there gives no samples, as a microphone that fails to start.</summary>
         private static float[] Read(string device) {
-            using (WaveFileReader reader = new WaveFileReader(Path.Combine(Microphone.folder, device + ".wav"))) {
+            string path = Path.Combine(Microphone.folder, device + ".wav");
+            if (!File.Exists(path)) return new float[0];
+            using (WaveFileReader reader = new WaveFileReader(path)) {
                 ISampleProvider provider = reader.ToSampleProvider();
                 int channels = reader.WaveFormat.Channels;
                 List<float> samples = new List<float>();
