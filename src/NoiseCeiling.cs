@@ -257,7 +257,7 @@ public class NoiseCeiling : MonoBehaviour {
         micScale.localScale = new Vector2(1 - ratio, 1);
         txt_db.text = Mathf.RoundToInt(db) + "dB";
 
-        float dt = ((float) samples / (float) detector.micSampleRate);
+        float dt = (float) samples / detector.micSampleRate;
         if (pitchList.Count > 0 && db > dbThres) {
             foreach (float pitch in pitchList) {
                 drawQueue.Enqueue(new PitchTime(pitch, dt / pitchList.Count, db));

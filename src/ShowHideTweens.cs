@@ -48,9 +48,9 @@ public class ShowHideTweens : MonoBehaviour
             alphaHide = 0;
             timeShow = 0.4f;
             timeHide = 0.4f;
-             delayShow= 0;
-             delayHide= 0;
-    initialyzed = true;
+            delayShow = 0;
+            delayHide = 0;
+            initialyzed = true;
         }
     }
     private void OnValidate()
